@@ -1,0 +1,7 @@
+namespace ELVIREN.Scrapers.Domain.Auth;
+
+public interface ITokenProvider
+{
+    ValueTask<string> GetAccessTokenAsync();
+    Task RefreshTokenAsync();
+}
