@@ -79,7 +79,7 @@ namespace ELVIREN.Shared.Application.Extensions
         /// Converts through the trimmed string form. Blank or failed input gives DBNull when
         /// allowed, otherwise a default; e.g. "abc" into an int column that disallows null gives 0.
         /// </summary>
-        public static object ConvertValue(object rawValue, Type destinationType, bool allowDbNull)
+        public static object ConvertValue(this object rawValue, Type destinationType, bool allowDbNull)
         {
             if (rawValue == null || rawValue is DBNull)
             {

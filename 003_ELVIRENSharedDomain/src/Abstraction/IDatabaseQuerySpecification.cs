@@ -17,4 +17,8 @@ namespace ELVIREN.Shared.Domain.Abstraction
 
         int? Limit { get; }
     }
+
+    public interface IDatabaseQuerySpecification : IDatabaseQuerySpecification<object>
+    {
+    }
 }

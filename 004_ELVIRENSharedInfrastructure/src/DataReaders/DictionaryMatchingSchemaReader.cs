@@ -20,7 +20,7 @@ namespace ELVIREN.Shared.Infrastructure.DataReaders;
 /// - Optional mapRow callback invoked before materialization (e.g., inject DB-managed columns).
 /// - Constructor path for SqlBulkCopy with cached metadata.
 /// </summary>
-internal sealed class DictionaryMatchingSchemaReader : DbDataReader
+internal class DictionaryMatchingSchemaReader : DbDataReader
 {
     private readonly IEnumerator<IDictionary<string, object>> _enumerator;
     private readonly TableColumnMetadata[] _columns;
