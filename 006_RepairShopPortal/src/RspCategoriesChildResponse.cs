@@ -1,5 +1,6 @@
 using System.Text.Json.Serialization;
 
+namespace ELVIREN.Clients.RepairShopPortal.Dtos.Category;
 public class RspCategoriesChildResponse
 {
     public string Label { get; set; }

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Text.Json.Serialization;
 
+namespace ELVIREN.Clients.RepairShopPortal.Dtos.Category;
 public class RspCategoriesResponse
 {
     public string Id { get; set; }

@@ -25,9 +25,9 @@ namespace ELVIREN.RepairShopPortal.Application.Services
                 // database clock.
                 await repo.InsertRecords(
                     tableName: "RspScrapLogs",
-                    columnList: "BigId,Error,InsertedDate,ErrorType,MethodName,ClassName,LineNumber,MemberId",
+                    columnNames: "BigId,Error,InsertedDate,ErrorType,MethodName,ClassName,LineNumber,MemberId",
                     values: "@AccountId,@ErrorMessage,CURRENT_TIMESTAMP,@ErrorType,@MethodName,@ClassName,@LineNumber,@MemberId",
-                    model: new
+                    parameters: new
                     {
                         AccountId = bigId,
                         ErrorMessage = message,

@@ -58,21 +58,22 @@ namespace ELVIREN.RepairShopPortal.Application.Services
         {
             // Returns every result set of the procedure as one DataSet, with MAC and IP left
             // empty.
-            return await repo.GetDataSetUsingSPAsync(spName: "dbo.InsertRSPScrapeData_MacAndIP",
+            return await repo.GetDataSetUsingSPAsync(query: "dbo.InsertRSPScrapeData_MacAndIP",
                 (IEnumerable<KeyValuePair<string, string>>)new[]
                 {
                     new KeyValuePair<string, string>("@BigID", bigId),
                     new KeyValuePair<string, string>("@MacID", ""),
                     new KeyValuePair<string, string>("@IP", "")
-                }).ConfigureAwait(false);
+                }, CommandType.StoredProcedure).ConfigureAwait(false);
         }
         /// <summary>
         /// Reads scraped rows for one account from GetRSPScrapDataByBigId.
         /// </summary>
         public async Task<DataTable> GetScrapData(string bigId) =>
             await repo.GetDataTableUsingSPAsync(
-                spName: "GetRSPScrapDataByBigId",
-                parameters: new Dictionary<string, string> { ["@BigId"] = bigId });
+                query: "GetRSPScrapDataByBigId",
+                parameters: new Dictionary<string, string> { ["@BigId"] = bigId },
+                commandType: CommandType.StoredProcedure);
 
         // Call stored procedure: dbo.InsertRSPScrapUpdateMatchRecord
         public async Task<int> InsertRSPScrapUpdateMatchRecord(RSPScrapDataModel model)

@@ -2,6 +2,7 @@ using ELVIREN.Clients.RepairShopPortal.Auth;
 using ELVIREN.Clients.RepairShopPortal.Contracts;
 using Microsoft.Extensions.DependencyInjection;
 using ELVIREN.Clients.RepairShopPortal.Options;
+using ELVIREN.Scrapers.Domain.Options;
 
 namespace ELVIREN.Clients.RepairShopPortal
 {
