@@ -54,6 +54,9 @@ INSERT INTO StandInProcedures (Name, Body) VALUES
     ('InsertRSPScrapeData_v3_MacAndIP',
      'SELECT MemberFirstname, MemberLastname, Address1, Address2, City, ST, Cust_Zip, Phone1, Phone2, Phone3, EmailAddress
       FROM MembersToScrape WHERE BigId = @customerID'),
+    ('InsertRSPScrapeAAAMember',
+     'INSERT INTO RspScrapData (BigId, UserId, MemberId, MemberNumber, FirstName, LastName, RoNumber, Status, Type)
+      VALUES (@BigId, @UserId, @MemberId, @MemberNumber, @FirstName, @LastName, @RoNumber, @Status, @Type)'),
     ('InsertRSPScrapUpdateMatchRecord',
      'INSERT INTO RspScrapData (BigId, UserId, MemberId, Date, MemberNumber, FirstName, LastName, Phone, Email, Year, Make, Model,
           Vin, Odometer, Trim, RoNumber, ServiceCategory, ServicesubCategory, InvoiceTotal, DORDAVIOMemberDiscount, Total, Status, Type)

@@ -1,0 +1,30 @@
+using ELVIREN.Shared.Application.Repositories;
+using StandIns;
+
+namespace ELVIREN.Tests;
+
+public class WorkerStartTests
+{
+    [Fact]
+    public async Task The_start_runs_one_sync_pass_on_the_stand_ins()
+    {
+        await using var standIns = await StandInServices.StartStandInsAsync();
+
+        standIns.RunWorker();
+
+        Assert.Equal("Completed", standIns.Portal.Orders["1001"].Status.Status);
+        Assert.Equal("In Progress", standIns.Portal.Orders["1002"].Status.Status);
+        IRepository sms = new SqlServerStandIn(standIns.Infisical.Secrets["ConnectionStrings__AutoRepairSMS"]);
+        var stored = (await sms.GetDataTableUsingSPAsync("SELECT MemberLastname, MembershipNumber FROM MemNums ORDER BY Id", [])).Rows;
+        Assert.Equal([("Doe", "4290001001"), ("Reed", "INVALID")], stored.Cast<System.Data.DataRow>().Select(r => (r[0], r[1])));
+    }
+
+    [Fact]
+    public async Task A_refused_Infisical_login_stops_the_start()
+    {
+        await using var standIns = await StandInServices.StartStandInsAsync();
+
+        Assert.Throws<HttpRequestException>(() => standIns.RunWorker("--Infisical:ClientSecret=wrong"));
+        Assert.Equal("In Progress", standIns.Portal.Orders["1001"].Status.Status);
+    }
+}
