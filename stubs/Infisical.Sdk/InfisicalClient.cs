@@ -62,7 +62,7 @@ namespace Infisical.Sdk.Model
 
     public class InfisicalSdkSettingsBuilder
     {
-        private string _hostUri = "https://app.infisical.com";
+        private string _hostUri = "";
 
         public InfisicalSdkSettingsBuilder WithHostUri(string hostUri)
         {

@@ -1,5 +1,4 @@
 using System.Data;
-using Microsoft.Extensions.Logging;
 using ELVIREN.Clients.RepairShopPortal.Contracts;
 using ELVIREN.RepairShopPortal.Application.Models;
 using ELVIREN.RepairShopPortal.Domain.ValueObjects;
@@ -16,8 +15,7 @@ namespace ELVIREN.RepairShopPortal.Application.Services
         OrderMatchEngine matchEngine,
         IRepairShopPortalClient client,
         LogService logService,
-        MembershipService membershipService,
-        ILogger<RspSyncService> logger)
+        MembershipService membershipService)
     {
         public async Task Sync()
         {
@@ -36,7 +34,6 @@ namespace ELVIREN.RepairShopPortal.Application.Services
         /// </summary>
         public async Task SyncAccount(RspAccount account)
         {
-            logger.LogInformation("Syncing account {BigId}", account.BigId);
             if (account.AutoMatchRecord)
             {
                 var data = await dataService.GetRecentAndMatchScrapData(account.BigId!);
