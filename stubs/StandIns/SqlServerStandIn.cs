@@ -81,7 +81,21 @@ public class SqlServerStandIn(string connectionString) : IRepository
         {
             command.Parameters.AddWithValue(parameter.Key, (object?)parameter.Value ?? DBNull.Value);
         }
-        return (await command.ExecuteReaderAsync(ct)).LoadDataSet();
+        using var reader = await command.ExecuteReaderAsync(ct);
+        var dataSet = new DataSet();
+        // DataTable.Load moves the reader to the next result set, and closes it after the last. A
+        // column declared DATETIME is typed before the load, which converts its text, so it comes
+        // back as DateTime, as SQL Server's would.
+        while (!reader.IsClosed)
+        {
+            var table = dataSet.Tables.Add();
+            for (var i = 0; i < reader.FieldCount; i++)
+            {
+                table.Columns.Add(reader.GetName(i), reader.GetDataTypeName(i) == "DATETIME" ? typeof(DateTime) : reader.GetFieldType(i));
+            }
+            table.Load(reader);
+        }
+        return dataSet;
     }
 
     public async Task<DataTable> GetDataTableUsingSPAsync(string query, IEnumerable<KeyValuePair<string, string>> parameters, CommandType commandType = CommandType.Text, CancellationToken ct = default)

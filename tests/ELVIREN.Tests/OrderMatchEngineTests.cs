@@ -12,12 +12,12 @@ public class OrderMatchEngineTests(StandInServices standIns) : IClassFixture<Sta
     private OrderMatchEngine Engine => standIns.Get<OrderMatchEngine>();
 
     /// <summary>
-    /// The shop-system row of order 1001 (every field agrees) or 1002 (nothing agrees).
+    /// The latest shop-system row of order 1001 (every field agrees) or 1002 (nothing agrees).
     /// </summary>
     private async Task<DataRow> Row(string orderId, params (string Column, string Value)[] changes)
     {
         var rows = (await standIns.Get<RspDataService>().GetRecentAndMatchScrapData("shop-001")).Tables[0].Rows.Cast<DataRow>();
-        var row = rows.Single(r => r["UserId"].ToString()!.EndsWith("/" + orderId));
+        var row = OrderMatchEngine.GetLatestRecord(rows.Where(r => r["UserId"].ToString()!.EndsWith("/" + orderId)))!;
         foreach (var (column, value) in changes)
         {
             row[column] = value;

@@ -12,7 +12,10 @@ public class WorkerStartTests
 
         standIns.RunWorker();
 
-        Assert.Equal("Completed", standIns.Portal.Orders["1001"].Status.Status);
+        var completed = standIns.Portal.Orders["1001"];
+        Assert.Equal("Completed", completed.Status.Status);
+        // Of order 1001's two shop rows the later one, listed second, is the one used.
+        Assert.Equal(("RO-5001", 410.5.ToString()), (completed.OrderNumber, completed.TotalCost));
         Assert.Equal("In Progress", standIns.Portal.Orders["1002"].Status.Status);
         IRepository sms = new SqlServerStandIn(standIns.Infisical.Secrets["ConnectionStrings__AutoRepairSMS"]);
         var stored = (await sms.GetDataTableUsingSPAsync("SELECT MemberLastname, MembershipNumber FROM MemNums ORDER BY Id", [])).Rows;

@@ -2,7 +2,7 @@
 -- Portal orders side by side with the shop-system records that may match them.
 CREATE TABLE RspMatchData (
     BigID TEXT, UserId TEXT, Status TEXT,
-    RSPRODate TEXT, SMSRODate TEXT, RSPRepairOrder TEXT, SMSRONumber TEXT,
+    RSPRODate DATETIME, SMSRODate DATETIME, RSPRepairOrder TEXT, SMSRONumber TEXT,
     RSPCategory TEXT, SMSCategory TEXT, RSPSubCategory TEXT, SMSSubCategory TEXT,
     RSPFirstname TEXT, SMSFirstname TEXT, RSPLastname TEXT, SMSLastname TEXT,
     RSPPhoneNumber TEXT, SMSMemberPhoneNumber TEXT, RSPEmail TEXT, SMSEmail TEXT,
@@ -11,6 +11,11 @@ CREATE TABLE RspMatchData (
     RSPVin TEXT, SMSVin TEXT, RSPOdometer TEXT, SMSOdometer TEXT, VehLicenseST TEXT, VehLicenseNum TEXT,
     RSPDisc TEXT, SMSDisc TEXT, RSPTotal TEXT, SMSTotal TEXT, RSPMemberNumber TEXT, SMSMemberNumber TEXT);
 INSERT INTO RspMatchData VALUES
+    ('shop-001', 'https://rsp.shop-portal.example/app/orders/1001', 'In Progress',
+     '2026-12-01', '2026-11-24', '', 'RO-4950', 'Brakes', 'Brakes', 'Pads', 'Pads',
+     'Jane', 'Jane', 'Doe', 'Doe', '4045550101', '4045550101', 'jane.doe@example.com', 'jane.doe@example.com',
+     '2019', '2019', '2019', 'Honda', 'Honda', 'Honda', 'Civic', 'Civic', 'Civic', '', 'LX',
+     '', '2HGFC2F59KH000001', '', '47980', 'GA', 'ABC1234', '', '25.00', '', '120.00', '', ''),
     ('shop-001', 'https://rsp.shop-portal.example/app/orders/1001', 'In Progress',
      '2026-12-01', '2026-12-01', '', 'RO-5001', 'Brakes', 'Brakes', 'Pads', 'Pads',
      'Jane', 'Jane', 'Doe', 'Doe', '4045550101', '4045550101', 'jane.doe@example.com', 'jane.doe@example.com',
