@@ -1,5 +1,5 @@
-// Runs the worker on this machine: serves the portal, membership API and Infisical stand-ins on
-// 127.0.0.1, makes one SQLite file per connection-string key fresh from seed/<key>.sql, then runs
+// Runs the worker on this machine: serves the portal, membership API, Infisical and Seq stand-ins
+// on 127.0.0.1, makes one SQLite file per connection-string key fresh from seed/<key>.sql, then runs
 // the worker's own entry point pointed at them, with SqlServerStandIn registered under the keys.
 using System.Diagnostics;
 using System.Reflection;
@@ -33,6 +33,7 @@ public sealed class StandInHost : IAsyncDisposable
         portal.Map(app);
         infisical.Map(app);
         MembershipApiStandIn.Load(Path.Combine(seed, "members.json")).Map(app);
+        SeqStandIn.Map(app);
 
         var dataDir = builder.Configuration["StandIns:DataDir"] ?? Path.Combine(AppContext.BaseDirectory, "data");
         foreach (var key in Keys)
