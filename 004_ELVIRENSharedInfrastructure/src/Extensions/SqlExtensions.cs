@@ -113,7 +113,7 @@ public static class SqlExtensions
     /// <summary>
     /// One table per result set, in the order the query returns them.
     /// </summary>
-    public static DataSet LoadDataSet(this DbDataReader reader)
+    private static DataSet LoadDataSet(DbDataReader reader)
     {
         using (reader)
         {
