@@ -35,7 +35,7 @@ public class ChangeTrackingTests
     }
 
     [Fact]
-    public void DataRowColumnComparer_treats_null_only_as_equal_to_null()
+    public void DataRowColumnComparer_compares_values_and_treats_null_only_as_equal_to_null()
     {
         var table = Table([1, DBNull.Value, DBNull.Value, 2.0], [1, DBNull.Value, DBNull.Value, 2.0], [1, "a", DBNull.Value, 2.0]);
         var comparer = new DataRowColumnComparer(["Id", "Name", "Seen", "Price"]);
@@ -43,6 +43,16 @@ public class ChangeTrackingTests
         Assert.True(comparer.Equals(table.Rows[0], table.Rows[1]));
         Assert.False(comparer.Equals(table.Rows[0], table.Rows[2]));
         Assert.False(comparer.Equals(table.Rows[0], null!));
+
+        var other = new DataTable();
+        other.Columns.Add("Total", typeof(decimal));
+        other.Columns.Add("Done", typeof(bool));
+        other.Rows.Add(1.5m, true);
+        other.Rows.Add(1.5m, true);
+        other.Rows.Add(1.5m, false);
+        var byTotalAndDone = new DataRowColumnComparer(["Total", "Done"]);
+        Assert.True(byTotalAndDone.Equals(other.Rows[0], other.Rows[1]));
+        Assert.False(byTotalAndDone.Equals(other.Rows[0], other.Rows[2]));
     }
 
     [Theory]

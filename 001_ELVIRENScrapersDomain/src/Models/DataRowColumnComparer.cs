@@ -104,7 +104,8 @@ public class DataRowColumnComparer : IEqualityComparer<DataRow>
             }
         }
 
-        return false;
+        // Any other type, such as decimal or bool, compares by value.
+        return v1.Equals(v2);
     }
 
     public int GetHashCode([System.Diagnostics.CodeAnalysis.DisallowNull] DataRow obj)
