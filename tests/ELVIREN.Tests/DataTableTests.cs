@@ -1,5 +1,6 @@
 using System.Data;
 using System.Data.SqlTypes;
+using System.Globalization;
 using ELVIREN.Shared.Application.Extensions;
 using DataTableExtensions = ELVIREN.Shared.Application.Extensions.DataTableExtensions;
 
@@ -42,6 +43,22 @@ public class DataTableTests
         Assert.Equal(["Id"], result.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
         Assert.Equal(12, result.Rows[0]["Id"]);
         Assert.Equal(2, new DataTable().GetMatchingSchema(schema).Columns.Count);
+
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            var typed = new DataTable();
+            typed.Columns.Add("Total", typeof(decimal));
+            typed.Columns.Add("Seen", typeof(DateTime));
+            typed.Rows.Add(1.5m, new DateTime(2026, 11, 24, 9, 30, 0));
+            var copy = typed.GetMatchingSchema(typed).Rows[0];
+            Assert.Equal((1.5m, new DateTime(2026, 11, 24, 9, 30, 0)), ((decimal)copy["Total"], (DateTime)copy["Seen"]));
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 
     [Fact]

@@ -46,12 +46,14 @@ public class SqlBuildingTests
     [Fact]
     public void Upsert_updates_every_parameter_but_the_match_columns()
     {
-        var sql = new SqlQueryBuilder().Upsert("Jobs", new { Id = 1, Name = "a", Status = "b" }, ["Id"]).Build();
+        var upsert = new SqlQueryBuilder().Upsert("Jobs", new { Id = 1, Name = "a", Status = "b" }, ["Id"]);
+        var sql = upsert.Build();
 
         Assert.Contains("IF EXISTS (SELECT 1 FROM [Jobs] WHERE [Id] = @Id)", sql);
         Assert.Contains("SET [Name] = @Name, [Status] = @Status", sql);
         Assert.Contains("INSERT INTO [Jobs] ([Id], [Name], [Status])", sql);
         Assert.Contains("VALUES (@Id, @Name, @Status)", sql);
+        Assert.Equal(new Dictionary<string, object> { ["Id"] = 1, ["Name"] = "a", ["Status"] = "b" }, upsert.Parameters);
         Assert.Throws<InvalidOperationException>(() => new SqlQueryBuilder().Upsert("Jobs", new { Id = 1 }, []).Build());
     }
 

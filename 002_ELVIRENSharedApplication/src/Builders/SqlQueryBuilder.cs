@@ -147,6 +147,12 @@ namespace ELVIREN.Shared.Application.Builders
             }
 
             _upsertUpdateColumns = updateColumns?.ToArray();
+            // A single object's values are bound through Parameters, as with Where; a collection
+            // or DynamicParameters is passed to the command by the caller.
+            if (parameters is not System.Collections.IEnumerable && parameters?.GetType().Name != "DynamicParameters")
+            {
+                AddParameters(parameters);
+            }
             return this;
         }
 

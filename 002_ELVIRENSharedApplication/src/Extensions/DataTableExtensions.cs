@@ -93,7 +93,8 @@ namespace ELVIREN.Shared.Application.Extensions
                 }
             }
 
-            var str = rawValue.ToString()?.Trim();
+            // The text is written in the invariant culture that the parsing below reads.
+            var str = Convert.ToString(rawValue, System.Globalization.CultureInfo.InvariantCulture)?.Trim();
             // Whitespace-only text is treated the same as null.
             if (string.IsNullOrWhiteSpace(str))
             {
