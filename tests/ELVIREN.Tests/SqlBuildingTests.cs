@@ -49,7 +49,7 @@ public class SqlBuildingTests
         var upsert = new SqlQueryBuilder().Upsert("Jobs", new { Id = 1, Name = "a", Status = "b" }, ["Id"]);
         var sql = upsert.Build();
 
-        Assert.Contains("IF EXISTS (SELECT 1 FROM [Jobs] WHERE [Id] = @Id)", sql);
+        Assert.Contains("BEGIN TRAN;\n                IF EXISTS (SELECT 1 FROM [Jobs] WITH (UPDLOCK, HOLDLOCK) WHERE [Id] = @Id)", sql);
         Assert.Contains("SET [Name] = @Name, [Status] = @Status", sql);
         Assert.Contains("INSERT INTO [Jobs] ([Id], [Name], [Status])", sql);
         Assert.Contains("VALUES (@Id, @Name, @Status)", sql);

@@ -467,10 +467,13 @@ namespace ELVIREN.Shared.Application.Builders
             var columnSql = string.Join(", ", insertColumns);
             var valuesSql = string.Join(", ", insertValues);
 
-            // IF EXISTS then UPDATE or INSERT is two statements; without a surrounding transaction
-            // or locking hint, concurrent calls can both take the INSERT path.
+            // IF EXISTS then UPDATE or INSERT is two statements; the transaction and the UPDLOCK,
+            // HOLDLOCK hint keep the key locked between them, so concurrent calls cannot both take
+            // the INSERT path.
             return $@"
-                IF EXISTS (SELECT 1 FROM {EscapeIdentifier(_table)} WHERE {matchSql})
+                SET XACT_ABORT ON;
+                BEGIN TRAN;
+                IF EXISTS (SELECT 1 FROM {EscapeIdentifier(_table)} WITH (UPDLOCK, HOLDLOCK) WHERE {matchSql})
                 BEGIN
                     UPDATE {EscapeIdentifier(_table)}
                     SET {setSql}
@@ -480,7 +483,8 @@ namespace ELVIREN.Shared.Application.Builders
                 BEGIN
                     INSERT INTO {EscapeIdentifier(_table)} ({columnSql})
                     VALUES ({valuesSql});
-                END";
+                END
+                COMMIT TRAN;";
         }
     }
 

@@ -61,12 +61,18 @@ public static class TableSchemaCache
                 () => FetchSchemaAsync(connection, fullTableName, ct),
                 System.Threading.LazyThreadSafetyMode.ExecutionAndPublication));
 
-        // The Lazy captures the first caller's connection and token, so a cancellation by that
-        // caller fails every waiter on the same key. On any failure the entry is dropped so the
-        // next call fetches again, while callers already awaiting it still get the exception.
+        // The Lazy captures the first caller's connection and token. When that caller cancels, a
+        // waiter that did not cancel fetches again on its own connection. On any other failure the
+        // entry is dropped so the next call fetches again, while callers already awaiting it still
+        // get the exception.
         try
         {
             return await lazySchema.Value.ConfigureAwait(false);
+        }
+        catch (OperationCanceledException) when (!ct.IsCancellationRequested)
+        {
+            _schemaCache.TryRemove(new KeyValuePair<string, Lazy<Task<TableSchemaMetadata>>>(cacheKey, lazySchema));
+            return await GetSchemaAsync(connection, fullTableName, ct).ConfigureAwait(false);
         }
         catch
         {

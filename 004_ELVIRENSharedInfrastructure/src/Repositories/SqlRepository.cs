@@ -299,7 +299,7 @@ internal class SqlRepository : IRepository
         using SqlConnection connection = CreateConnection();
         // The merge procedure runs with a 3600-second timeout, and its scalar result is returned
         // as the count.
-        return await connection.ExecuteScalarAsync<int>("master.dbo.MergeStagingToDbo", new { AppName = appName, TableName = tableName, BigId = bigId, IsLiveServer = true }, null, 3600).ConfigureAwait(continueOnCapturedContext: false);
+        return await connection.ExecuteScalarAsync<int>("master.dbo.MergeStagingToDbo", new { AppName = appName, TableName = tableName, BigId = bigId, IsLiveServer = true }, null, 3600, CommandType.StoredProcedure).ConfigureAwait(continueOnCapturedContext: false);
     }
 
     public int InsertBulk<T>(string tableName, IEnumerable<T> data)
@@ -682,10 +682,10 @@ internal class SqlRepository : IRepository
 
     public async Task<int> UpdateOrInsert(string tableName, object parameter, string[] columns, string[] values, string[] identityColumns)
     {
-        // UPDLOCK with SERIALIZABLE holds a range lock on the key from the UPDATE until the
-        // INSERT, so two callers cannot both find no row and both insert. @@ROWCOUNT must be read
-        // immediately after the UPDATE, before any other statement resets it.
-        string sql = "UPDATE " + tableName + " WITH (UPDLOCK, SERIALIZABLE) \n    SET " + string.Join(", ", GetColumnAssignments(columns, values, identityColumns, ignoreIdentityColumns: true)) + " \n    WHERE " + string.Join(" AND ", GetColumnAssignments(columns, values, identityColumns, ignoreIdentityColumns: false, identityColumnsOnly: true)) + "\n;\nIF @@ROWCOUNT = 0\nBEGIN\n  INSERT " + tableName + " (" + string.Join(", ", columns) + ") VALUES\n  (" + string.Join(", ", values) + ")\nEND";
+        // Inside the transaction, UPDLOCK with SERIALIZABLE holds a range lock on the key from the
+        // UPDATE until the INSERT, so two callers cannot both find no row and both insert.
+        // @@ROWCOUNT must be read immediately after the UPDATE, before any other statement resets it.
+        string sql = "SET XACT_ABORT ON;\nBEGIN TRAN;\nUPDATE " + tableName + " WITH (UPDLOCK, SERIALIZABLE) \n    SET " + string.Join(", ", GetColumnAssignments(columns, values, identityColumns, ignoreIdentityColumns: true)) + " \n    WHERE " + string.Join(" AND ", GetColumnAssignments(columns, values, identityColumns, ignoreIdentityColumns: false, identityColumnsOnly: true)) + "\n;\nIF @@ROWCOUNT = 0\nBEGIN\n  INSERT " + tableName + " (" + string.Join(", ", columns) + ") VALUES\n  (" + string.Join(", ", values) + ")\nEND\nCOMMIT TRAN;";
         using SqlConnection connection = CreateConnection();
         return await connection.ExecuteAsync(sql, parameter).ConfigureAwait(continueOnCapturedContext: false);
     }
