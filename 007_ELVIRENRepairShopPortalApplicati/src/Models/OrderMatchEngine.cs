@@ -170,8 +170,8 @@ namespace ELVIREN.RepairShopPortal.Application.Models
 
         /// <summary>
         /// Decides whether a row's portal and shop-system sides are the same order. Rules run from
-        /// strictest to loosest and the first one that passes returns true, so a lower sensitivity
-        /// tier skips every rule meant for looser tiers.
+        /// loosest to strictest and the first one that passes returns true, so a higher sensitivity
+        /// tier skips every looser rule below its own.
         /// </summary>
         public bool CanAutoCompleteRecord(DataRow row, RspAccount account)
         {
@@ -236,8 +236,8 @@ namespace ELVIREN.RepairShopPortal.Application.Models
             string RSPEmail = row["RSPEmail"]?.ToString() ?? string.Empty;
             string SMSEmail = row["SMSEmail"]?.ToString() ?? string.Empty;
 
-            // Index 0 or null is the strictest tier (1) and 6 or anything unknown is the loosest
-            // (5), so a higher index lets more of the rules below apply.
+            // Index 0 or null is the loosest tier (1) and 6 or anything unknown is the strictest
+            // (5), so a higher index lets fewer of the rules below apply.
             var sense = GetSensitivityFromIndex(account.Sensitivity);
 
 

@@ -49,16 +49,16 @@ namespace ELVIREN.RepairShopPortal.Application.Services
         /// </summary>
         public async Task InsertRSPScrapErrorlog(Exception ex, string bigId, string? memberid = null)
         {
-            // Uses the last stack frame, the deepest one shown, as the method and class of the
-            // error.
+            // Uses the first stack frame, the deepest one shown, where the exception was thrown,
+            // as the method and class of the error.
             var trace = new StackTrace(ex);
             
             // The line number is just the last 7 characters of the stack trace text; a trace
             // shorter than 7 characters would throw here.
             await InsertRSPScrapErrorlog(
                 message: ex.Message,
-                methodName: trace.GetFrames().Last().GetMethod()?.Name,
-                className: trace.GetFrames().Last().GetMethod()?.DeclaringType?.Name,
+                methodName: trace.GetFrames().First().GetMethod()?.Name,
+                className: trace.GetFrames().First().GetMethod()?.DeclaringType?.Name,
                 errorType: ex.GetType().ToString(),
                 lineNumber: ex.StackTrace?.Substring(ex.StackTrace.Length - 7, 7),
                     bigId: bigId, 
