@@ -6,6 +6,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Microsoft.Data.SqlClient;
+using ELVIREN.Shared.Application.Constants;
 
 namespace ELVIREN.Shared.Infrastructure.DataReaders;
 
@@ -108,7 +109,7 @@ public static class TableSchemaCache
         using var cmd = new SqlCommand(query, connection)
         {
             CommandType = System.Data.CommandType.Text,
-            CommandTimeout = 300
+            CommandTimeout = TimeoutConstants.SQL_COMMAND_TIMEOUT
         };
 
         using var reader = await cmd.ExecuteReaderAsync(

@@ -15,6 +15,7 @@ using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Logging.Abstractions;
 using ELVIREN.Shared.Application.Builders;
+using ELVIREN.Shared.Application.Constants;
 using ELVIREN.Shared.Application.Repositories;
 using ELVIREN.Shared.Domain.Abstraction;
 using ELVIREN.Shared.Domain.ValueObjects;
@@ -25,25 +26,25 @@ namespace ELVIREN.Shared.Infrastructure.Repositories;
 
 internal class SqlRepository : IRepository
 {
-    private readonly string connectionStrings;
+    private readonly string connectionString;
     private readonly ILogger logger;
 
-    public SqlRepository(string connectionStrings, ILogger logger = null)
+    public SqlRepository(string connectionString, ILogger logger = null)
     {
-        this.connectionStrings = connectionStrings ?? throw new ArgumentNullException("connectionStrings");
+        this.connectionString = connectionString ?? throw new ArgumentNullException(nameof(connectionString));
         this.logger = logger ?? NullLogger.Instance;
     }
 
     public SqlConnection CreateConnection()
     {
-        return new SqlConnection(connectionStrings);
+        return new SqlConnection(connectionString);
     }
 
     public async Task<int> InsertRecords(string tableName, string columnNames, string values, object parameters)
     {
         using SqlConnection connection = CreateConnection();
-        string sQLCommand = "INSERT INTO " + tableName + " (" + columnNames + ") Values \n(" + values + ")";
-        return await connection.ExecuteAsync(sQLCommand, parameters).ConfigureAwait(continueOnCapturedContext: false);
+        string sql = "INSERT INTO " + tableName + " (" + columnNames + ") Values \n(" + values + ")";
+        return await connection.ExecuteAsync(sql, parameters).ConfigureAwait(continueOnCapturedContext: false);
     }
 
     public async Task<int> InsertRecords(string procedureName, object parameter = null)
@@ -58,14 +59,14 @@ internal class SqlRepository : IRepository
         using SqlCommand cmd = new SqlCommand(procedureName, connection)
         {
             CommandType = CommandType.StoredProcedure,
-            CommandTimeout = (commandTimeout ?? 3600)
+            CommandTimeout = commandTimeout ?? TimeoutConstants.SQL_COMMAND_TIMEOUT_MAX
         };
         // The parameter name gets an "@" prefix when missing, so "rows" and "@rows" both work.
-        string parameterName2 = (parameterName.StartsWith("@", StringComparison.Ordinal) ? parameterName : ("@" + parameterName));
+        string prefixedName = (parameterName.StartsWith("@", StringComparison.Ordinal) ? parameterName : ("@" + parameterName));
         // A null table is sent as DBNull; a structured parameter needs TypeName set to the table
         // type's name on the server.
-        cmd.Parameters.AddWithValue(parameterName2, (object)(object?)table ?? DBNull.Value).SqlDbType = SqlDbType.Structured;
-        cmd.Parameters[parameterName2].TypeName = typeName;
+        cmd.Parameters.AddWithValue(prefixedName, (object?)table ?? DBNull.Value).SqlDbType = SqlDbType.Structured;
+        cmd.Parameters[prefixedName].TypeName = typeName;
         if (additionalParameters != null)
         {
             AddAdditionalParameters(cmd, additionalParameters);
@@ -108,22 +109,20 @@ internal class SqlRepository : IRepository
         // become DBNull.
         if (additionalParameters is IEnumerable<SqlParameter> sqlParams)
         {
+            foreach (SqlParameter sqlParam in sqlParams)
             {
-                foreach (SqlParameter sqlParam in sqlParams)
-                {
-                    cmd.Parameters.Add(sqlParam);
-                }
-
-                return;
+                cmd.Parameters.Add(sqlParam);
             }
+
+            return;
         }
 
         if (additionalParameters is IEnumerable<KeyValuePair<string, object>> dict)
         {
             foreach (KeyValuePair<string, object> item in dict)
             {
-                string key2 = (item.Key.StartsWith("@", StringComparison.Ordinal) ? item.Key : ("@" + item.Key));
-                cmd.Parameters.AddWithValue(key2, (object)(object?)item.Value ?? DBNull.Value);
+                string key = (item.Key.StartsWith("@", StringComparison.Ordinal) ? item.Key : ("@" + item.Key));
+                cmd.Parameters.AddWithValue(key, item.Value ?? DBNull.Value);
             }
 
             return;
@@ -134,7 +133,7 @@ internal class SqlRepository : IRepository
         {
             string key = (prop.Name.StartsWith("@", StringComparison.Ordinal) ? prop.Name : ("@" + prop.Name));
             object value = prop.GetValue(additionalParameters);
-            cmd.Parameters.AddWithValue(key, (object)(object?)value ?? DBNull.Value);
+            cmd.Parameters.AddWithValue(key, value ?? DBNull.Value);
         }
     }
 
@@ -160,12 +159,12 @@ internal class SqlRepository : IRepository
 
     public async Task<int> WriteRowsAsync(IEnumerable<IDictionary<string, object>> input, string tableName, CancellationToken ct = default(CancellationToken))
     {
-        return await WriteRowsAsync(input, tableName, (Action<IDictionary<string, object>>)null, ct).ConfigureAwait(continueOnCapturedContext: false);
+        return await WriteRowsAsync(input, tableName, null, ct).ConfigureAwait(continueOnCapturedContext: false);
     }
 
     public async Task<int> WriteToStagingRowsAsync(IEnumerable<IDictionary<string, object>> input, string tableName, CancellationToken ct = default(CancellationToken))
     {
-        return await WriteRowsAsync(input, "staging." + tableName, (Action<IDictionary<string, object>>)null, ct).ConfigureAwait(continueOnCapturedContext: false);
+        return await WriteRowsAsync(input, "staging." + tableName, null, ct).ConfigureAwait(continueOnCapturedContext: false);
     }
 
     public async Task<int> WriteToStagingRowsAsync(IEnumerable<IDictionary<string, object>> input, string tableName, Action<IDictionary<string, object>> mapRow, CancellationToken ct = default(CancellationToken))
@@ -191,7 +190,7 @@ internal class SqlRepository : IRepository
         TableSchemaMetadata schema = await TableSchemaCache.GetSchemaAsync(conn, fullTableName, ct).ConfigureAwait(continueOnCapturedContext: false);
         using SqlBulkCopy bulkCopy = new SqlBulkCopy(conn)
         {
-            BulkCopyTimeout = 3600,
+            BulkCopyTimeout = TimeoutConstants.SQL_COMMAND_TIMEOUT_MAX,
             DestinationTableName = fullTableName,
             BatchSize = 5000,
             EnableStreaming = true
@@ -232,7 +231,7 @@ internal class SqlRepository : IRepository
         TableSchemaMetadata schema = await TableSchemaCache.GetSchemaAsync(conn, fullTableName, ct).ConfigureAwait(continueOnCapturedContext: false);
         using SqlBulkCopy bulkCopy = new SqlBulkCopy(conn)
         {
-            BulkCopyTimeout = 3600,
+            BulkCopyTimeout = TimeoutConstants.SQL_COMMAND_TIMEOUT_MAX,
             DestinationTableName = fullTableName,
             BatchSize = 5000,
             EnableStreaming = true
@@ -273,8 +272,7 @@ internal class SqlRepository : IRepository
             // so colid 3 maps to schema.Columns[2]. This relies on the schema order matching the
             // bulk-copy column order, which holds because mappings were added in schema order.
             Match assignedColIdMatch = Regex.Match(ex.Message, "\\d+");
-            int assignedColId;
-            if (assignedColIdMatch.Success && int.TryParse(assignedColIdMatch.Value, out assignedColId) && schema != null)
+            if (assignedColIdMatch.Success && int.TryParse(assignedColIdMatch.Value, out int assignedColId) && schema != null)
             {
                 int index = assignedColId - 1;
                 // An id outside the schema range falls through and the original exception is
@@ -283,7 +281,7 @@ internal class SqlRepository : IRepository
                 {
                     TableColumnMetadata col = schema.Columns[index];
                     LogColumnLengthExceeded(logger, col.ColumnName, col.ColumnSize);
-                    return new InvalidOperationException($"Column: '{col.ColumnName}' contains data exceeding maximum database length of {(object)col.ColumnSize}.", ex);
+                    return new InvalidOperationException($"Column: '{col.ColumnName}' contains data exceeding maximum database length of {col.ColumnSize}.", ex);
                 }
             }
         }
@@ -297,9 +295,9 @@ internal class SqlRepository : IRepository
     public async Task<int> MergeStagingRows(string appName, string tableName, string bigId)
     {
         using SqlConnection connection = CreateConnection();
-        // The merge procedure runs with a 3600-second timeout, and its scalar result is returned
+        // The merge procedure runs with the longest command timeout, and its scalar result is returned
         // as the count.
-        return await connection.ExecuteScalarAsync<int>("master.dbo.MergeStagingToDbo", new { AppName = appName, TableName = tableName, BigId = bigId, IsLiveServer = true }, null, 3600, CommandType.StoredProcedure).ConfigureAwait(continueOnCapturedContext: false);
+        return await connection.ExecuteScalarAsync<int>("master.dbo.MergeStagingToDbo", new { AppName = appName, TableName = tableName, BigId = bigId, IsLiveServer = true }, null, TimeoutConstants.SQL_COMMAND_TIMEOUT_MAX, CommandType.StoredProcedure).ConfigureAwait(continueOnCapturedContext: false);
     }
 
     public int InsertBulk<T>(string tableName, IEnumerable<T> data)
@@ -317,23 +315,20 @@ internal class SqlRepository : IRepository
             return 0;
         }
 
-        PropertyInfo[] array = val.GetType().GetProperties();
-        int affected;
-        using (SqlConnection context = CreateConnection())
+        PropertyInfo[] properties = val.GetType().GetProperties();
+        using (SqlConnection connection = CreateConnection())
         {
             SqlQueryBuilder queryBuilder = new SqlQueryBuilder().Insert(tableName);
-            foreach (PropertyInfo property in array)
+            foreach (PropertyInfo property in properties)
             {
                 queryBuilder.Set(property.Name, null);
             }
 
-            string builder = queryBuilder.Build();
+            string sql = queryBuilder.Build();
             // Dapper runs the insert once per element of data, so the count is the sum over all
             // rows.
-            affected = context.Execute(builder, data);
+            return connection.Execute(sql, data);
         }
-
-        return affected;
     }
 
     public int InsertBulkCopy<T>(string tableName, IEnumerable<T> data)
@@ -352,8 +347,6 @@ internal class SqlRepository : IRepository
         // Column mappings come from the first item's runtime type, while ToDataTable uses the
         // declared type T; the two property sets are expected to agree.
         PropertyInfo[] properties = val.GetType().GetProperties();
-        DataTable dataTable;
-        int rowCount;
         using (SqlConnection conn = CreateConnection())
         {
             conn.Open();
@@ -366,12 +359,10 @@ internal class SqlRepository : IRepository
                 bulkCopy.ColumnMappings.Add(prop.Name, prop.Name);
             }
 
-            dataTable = ToDataTable(data);
+            DataTable dataTable = ToDataTable(data);
             bulkCopy.WriteToServer(dataTable);
-            rowCount = dataTable.Rows.Count;
+            return dataTable.Rows.Count;
         }
-
-        return rowCount;
     }
 
     public int InsertBulkCopy(string tableName, DataTable table)
@@ -445,9 +436,9 @@ internal class SqlRepository : IRepository
         foreach (T item in data)
         {
             DataRow row = table.NewRow();
-            foreach (PropertyInfo prop2 in properties)
+            foreach (PropertyInfo prop in properties)
             {
-                row[prop2.Name] = (object)(object?)prop2.GetValue(item) ?? DBNull.Value;
+                row[prop.Name] = prop.GetValue(item) ?? DBNull.Value;
             }
 
             table.Rows.Add(row);
@@ -460,15 +451,15 @@ internal class SqlRepository : IRepository
     public int PutData(string tableName, string columns, string values, object data)
     {
         using SqlConnection connection = CreateConnection();
-        string sQLCommand = "INSERT INTO " + tableName + " \n(" + columns + ") VALUES\n(" + values + ")";
-        return connection.Execute(sQLCommand, data);
+        string sql = "INSERT INTO " + tableName + " \n(" + columns + ") VALUES\n(" + values + ")";
+        return connection.Execute(sql, data);
     }
 
     public async Task<T[]> GetDataAsync<T>(IDatabaseQuerySpecification specs)
     {
         string sql = specs.BuildQuery();
         using SqlConnection connection = CreateConnection();
-        return (await connection.QueryAsync<T>(sql, ((IDatabaseQuerySpecification<object>)specs).Parameters).ConfigureAwait(continueOnCapturedContext: false)).ToArray();
+        return (await connection.QueryAsync<T>(sql, specs.Parameters).ConfigureAwait(continueOnCapturedContext: false)).ToArray();
     }
 
     public async Task<T[]> GetDataAsync<T>(string procedure, object parameters = null)
@@ -481,7 +472,7 @@ internal class SqlRepository : IRepository
     {
         string sql = specs.BuildQuery();
         using SqlConnection connection = CreateConnection();
-        return await connection.ExecuteScalarAsync<T>(sql, ((IDatabaseQuerySpecification<object>)specs).Parameters, null, null, CommandType.Text).ConfigureAwait(continueOnCapturedContext: false);
+        return await connection.ExecuteScalarAsync<T>(sql, specs.Parameters, null, null, CommandType.Text).ConfigureAwait(continueOnCapturedContext: false);
     }
 
     public async Task<T[]> QueryAsync<T>(string query, object parameters = null, CommandType commandType = CommandType.Text)
@@ -506,14 +497,14 @@ internal class SqlRepository : IRepository
     {
         using SqlConnection conn = CreateConnection();
         conn.Open();
-        return conn.GetDataTable(query, parameters, commandType, 300);
+        return conn.GetDataTable(query, parameters, commandType, TimeoutConstants.SQL_COMMAND_TIMEOUT);
     }
 
     public async Task<DataTable> GetDataTableUsingSPAsync(string query, IEnumerable<KeyValuePair<string, string>> parameters, CommandType commandType = CommandType.Text, CancellationToken ct = default(CancellationToken))
     {
         using SqlConnection connection = CreateConnection();
         await connection.OpenAsync(ct).ConfigureAwait(continueOnCapturedContext: false);
-        return await connection.GetDataTableAsync(query, parameters, commandType, 300, ct).ConfigureAwait(continueOnCapturedContext: false);
+        return await connection.GetDataTableAsync(query, parameters, commandType, TimeoutConstants.SQL_COMMAND_TIMEOUT, ct).ConfigureAwait(continueOnCapturedContext: false);
     }
 
     public DataTable GetDataTable(string tableName, string columns = "*", string predicate = "1=1")
@@ -521,7 +512,7 @@ internal class SqlRepository : IRepository
         using SqlConnection connection = CreateConnection();
         connection.Open();
         string selectQuery = "SELECT " + columns + "\nFROM " + tableName + "\nWHERE " + predicate;
-        return connection.GetDataTable(selectQuery, CommandType.Text, 300);
+        return connection.GetDataTable(selectQuery, CommandType.Text, TimeoutConstants.SQL_COMMAND_TIMEOUT);
     }
 
     public async Task<DataTable> GetDataTableAsync(string tableName, string columns = "*", string predicate = "1=1", CancellationToken ct = default(CancellationToken))
@@ -529,21 +520,21 @@ internal class SqlRepository : IRepository
         using SqlConnection connection = CreateConnection();
         await connection.OpenAsync(ct).ConfigureAwait(continueOnCapturedContext: false);
         string selectQuery = "SELECT " + columns + "\nFROM " + tableName + "\nWHERE " + predicate;
-        return await connection.GetDataTableAsync(selectQuery, CommandType.Text, 300, ct).ConfigureAwait(continueOnCapturedContext: false);
+        return await connection.GetDataTableAsync(selectQuery, CommandType.Text, TimeoutConstants.SQL_COMMAND_TIMEOUT, ct).ConfigureAwait(continueOnCapturedContext: false);
     }
 
     public DataSet GetDataSetUsingSP(string query, IEnumerable<KeyValuePair<string, string>> parameters, CommandType commandType = CommandType.Text)
     {
         using SqlConnection conn = CreateConnection();
         conn.Open();
-        return conn.GetDataSet(query, parameters, commandType, 300);
+        return conn.GetDataSet(query, parameters, commandType, TimeoutConstants.SQL_COMMAND_TIMEOUT);
     }
 
     public async Task<DataSet> GetDataSetUsingSPAsync(string query, IEnumerable<KeyValuePair<string, string>> parameters, CommandType commandType = CommandType.Text, CancellationToken ct = default(CancellationToken))
     {
         using SqlConnection connection = CreateConnection();
         await connection.OpenAsync(ct).ConfigureAwait(continueOnCapturedContext: false);
-        return await connection.GetDataSetAsync(query, parameters, commandType, 300, ct).ConfigureAwait(continueOnCapturedContext: false);
+        return await connection.GetDataSetAsync(query, parameters, commandType, TimeoutConstants.SQL_COMMAND_TIMEOUT, ct).ConfigureAwait(continueOnCapturedContext: false);
     }
 
     public T GetSingleData<T>(string procedureName, object parameter)
@@ -562,14 +553,14 @@ internal class SqlRepository : IRepository
     {
         using SqlConnection connection = CreateConnection();
         string sql = specs.BuildQuery();
-        return connection.QueryFirstOrDefault<T>(sql, ((IDatabaseQuerySpecification<object>)specs).Parameters);
+        return connection.QueryFirstOrDefault<T>(sql, specs.Parameters);
     }
 
     public IEnumerable<T> GetData<T>(IDatabaseQuerySpecification specs)
     {
         using SqlConnection connection = CreateConnection();
         string sql = specs.BuildQuery();
-        return connection.Query<T>(sql, ((IDatabaseQuerySpecification<object>)specs).Parameters, null, buffered: true);
+        return connection.Query<T>(sql, specs.Parameters, null, buffered: true);
     }
 
     public PagedData<T> GetPagedData<T>(IDatabaseQuerySpecification<SearchCriteria> specs)
@@ -588,7 +579,7 @@ internal class SqlRepository : IRepository
         // TotalRows is an output parameter the paged query must assign; its value can only be read
         // after the query has fully run, which ToArray ensures.
         DynamicParameters queryParameters = new DynamicParameters(specs.Parameters);
-        queryParameters.Add("TotalRows", (object)null, DbType.Int32, ParameterDirection.Output);
+        queryParameters.Add("TotalRows", null, DbType.Int32, ParameterDirection.Output);
         connection.Open();
         string sql = specs.BuildQueryForPagedData();
         T[] result = connection.Query<T>(sql, queryParameters).ToArray();
@@ -720,8 +711,8 @@ internal class SqlRepository : IRepository
     {
         using SqlConnection connection = CreateConnection();
         string fieldExpressions = string.Join(",", setColumns.Select((string x, int i) => x + "=" + setValues[i]));
-        string sQLCommand = "UPDATE " + tableName + "\nSET " + fieldExpressions + "\nWHERE " + predicate;
-        return connection.Execute(sQLCommand, parameters);
+        string sql = "UPDATE " + tableName + "\nSET " + fieldExpressions + "\nWHERE " + predicate;
+        return connection.Execute(sql, parameters);
     }
 
     public int UpdateOrInsert(string tableName, object parameters, IEnumerable<string> matchColumns, IEnumerable<string> updateColumns = null)
@@ -757,8 +748,8 @@ internal class SqlRepository : IRepository
     public int Delete(string tableName, string predicate = "1=0", object parameters = null)
     {
         using SqlConnection connection = CreateConnection();
-        string sQLCommand = "DELETE FROM " + tableName + " WHERE " + predicate;
-        return connection.Execute(sQLCommand, parameters);
+        string sql = "DELETE FROM " + tableName + " WHERE " + predicate;
+        return connection.Execute(sql, parameters);
     }
 
     public async Task CreateStagingTable()
