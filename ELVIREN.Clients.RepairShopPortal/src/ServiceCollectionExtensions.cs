@@ -23,7 +23,7 @@ namespace ELVIREN.Clients.RepairShopPortal
         {
             // Binds the "Proxy" and "Rsp" configuration sections; a missing section leaves default
             // values.
-            services.AddOptions<ProxyOptions>().BindConfiguration("Proxy");
+            services.AddOptions<ProxyOptions>().BindConfiguration(ProxyOptions.SectionName);
             services.AddOptions<RepairShopPortalClientOptions>().BindConfiguration("Rsp");
 
             // Transient, since a delegating handler instance can serve only one handler chain.

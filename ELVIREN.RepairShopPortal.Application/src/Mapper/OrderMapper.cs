@@ -26,7 +26,7 @@ namespace ELVIREN.RepairShopPortal.Application.Mapper
             // Every text field falls back to an empty string, so absent portal values are stored
             // as "" rather than null; the nested Member, Vehicle, RepairService and Status objects
             // are dereferenced directly and must be present.
-            var result = new InProgressOrders
+            return new InProgressOrders
             {
                 Date = order.LastUpdatedTime?.ToString("O") ?? string.Empty,
                 MemberNumber = order.Member.MemberNumber ?? string.Empty,
@@ -52,8 +52,6 @@ namespace ELVIREN.RepairShopPortal.Application.Mapper
                 Status = " " + order.Status.Status,
                 Type = order.Type ?? string.Empty,
             };
-
-            return result;
         }
 
         /// <summary>

@@ -7,6 +7,7 @@ using Microsoft.Extensions.Logging;
 using ELVIREN.Clients.RepairShopPortal.Contracts;
 using ELVIREN.Clients.RepairShopPortal.Dtos.Category;
 using ELVIREN.Clients.RepairShopPortal.Dtos.Order;
+using ELVIREN.RepairShopPortal.Application.Constants;
 using ELVIREN.RepairShopPortal.Application.Mapper;
 using ELVIREN.RepairShopPortal.Application.Services;
 using ELVIREN.RepairShopPortal.Domain.ValueObjects;
@@ -185,8 +186,7 @@ namespace ELVIREN.RepairShopPortal.Application.Models
 
             // If the shop RO date does not parse, the waiting periods are skipped, smsRODate stays
             // DateTime.MinValue, and a parsed portal date then makes totalDays very large.
-            DateTime smsRODate;
-            if (DateTime.TryParse(Convert.ToString(row["SMSRODate"]), out smsRODate))
+            if (DateTime.TryParse(Convert.ToString(row["SMSRODate"]), out DateTime smsRODate))
             {
                 string status = row["Status"]?.ToString()?.Trim() ?? string.Empty;
                 if (string.Equals(status, "In Progress", StringComparison.OrdinalIgnoreCase))
@@ -371,11 +371,10 @@ namespace ELVIREN.RepairShopPortal.Application.Models
             if (CanSetArrived(status))
             {
                 await _logService.InsertRSPScrapErrorlog($"Setting the order as arrived, order id: {orderId}",
-                    MethodName, ClassName, "pending",
+                    MethodName, ClassName, RspScrapStatus.Pending,
                     LineNumber, account.BigId, "");
                 await client.SetArrived(orderId, "Record Find In SMS");
-                order = await client.UpdateOrder(order);
-                return order;
+                return await client.UpdateOrder(order);
             }
 
             order.Vehicle.Vin = GetStringValue(order.Vehicle.Vin, row, "RSPVin", "SMSVin");
@@ -396,7 +395,7 @@ namespace ELVIREN.RepairShopPortal.Application.Models
             string memberNumber = GetStringValue(order.Member.MemberNumber, row, "RSPMemberNumber", "SMSMemberNumber");
             if (string.IsNullOrEmpty(order.Member.MemberNumber))
             {
-                order.Member.MemberNumber = memberNumber.ToString();
+                order.Member.MemberNumber = memberNumber;
             }
 
             // A value that fails to parse counts as 0. RepairCost is total plus discount: total
@@ -436,8 +435,7 @@ namespace ELVIREN.RepairShopPortal.Application.Models
                 }
                 else
                 {
-                    object o = row["SMSRODate"];
-                    if (o is DateTime date)
+                    if (row["SMSRODate"] is DateTime date)
                     {
                         if (date > max)
                         {
@@ -491,11 +489,11 @@ namespace ELVIREN.RepairShopPortal.Application.Models
         }
         private bool AreFirstNameEqual(string first, string second)
         {
-            return ArePartialFieldEqual(first, second, "FirstName");
+            return ArePartialFieldEqual(first, second, FieldNames.FirstName);
         }
         private bool AreLastNameEqual(string first, string second)
         {
-            return ArePartialFieldEqual(first, second, "LastName");
+            return ArePartialFieldEqual(first, second, FieldNames.LastName);
         }
         /// <summary>
         /// Falls back to a shared word: the names are split on spaces and punctuation and
@@ -513,14 +511,14 @@ namespace ELVIREN.RepairShopPortal.Application.Models
             }
 
             char[] delim = { ' ', '&', '\\', '/', ',', '\'', '-' };
-            string[] removebleParts = { "and", "or" };
+            string[] removableParts = { "and", "or" };
 
             var parts1 = first.Split(delim, StringSplitOptions.RemoveEmptyEntries)
-                .Except(removebleParts, StringComparer.OrdinalIgnoreCase)
+                .Except(removableParts, StringComparer.OrdinalIgnoreCase)
                 .ToList();
 
             var parts2 = second.Split(delim, StringSplitOptions.RemoveEmptyEntries)
-                .Except(removebleParts, StringComparer.OrdinalIgnoreCase)
+                .Except(removableParts, StringComparer.OrdinalIgnoreCase)
                 .ToList();
 
             result = parts1.Any(x => parts2.Contains(x, StringComparer.OrdinalIgnoreCase));

@@ -1,5 +1,6 @@
 using System.Text;
 using Microsoft.Extensions.Logging;
+using ELVIREN.RepairShopPortal.Application.Constants;
 using ELVIREN.RepairShopPortal.Application.Models;
 
 namespace ELVIREN.RepairShopPortal.Application.Services
@@ -63,7 +64,7 @@ namespace ELVIREN.RepairShopPortal.Application.Services
             var insertedCount = 0;
             try
             {
-                var members = (await dataService.GetMembersToScrapeV2(bigID, macId: "", ip: "")).ToList();
+                var members = (await dataService.GetMembersToScrapeV2(bigID, macId: SystemData.MacId, ip: SystemData.Ip)).ToList();
 
                 foreach (var member in members)
                 {

@@ -1,6 +1,7 @@
 using System.Data;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
+using ELVIREN.RepairShopPortal.Application.Constants;
 using ELVIREN.RepairShopPortal.Application.Models;
 using ELVIREN.Shared.Application.Builders;
 using ELVIREN.Shared.Application.Repositories;
@@ -59,11 +60,11 @@ namespace ELVIREN.RepairShopPortal.Application.Services
             // Returns every result set of the procedure as one DataSet, with MAC and IP left
             // empty.
             return await repo.GetDataSetUsingSPAsync(query: "dbo.InsertRSPScrapeData_MacAndIP",
-                (IEnumerable<KeyValuePair<string, string>>)new[]
+                new[]
                 {
                     new KeyValuePair<string, string>("@BigID", bigId),
-                    new KeyValuePair<string, string>("@MacID", ""),
-                    new KeyValuePair<string, string>("@IP", "")
+                    new KeyValuePair<string, string>("@MacID", SystemData.MacId),
+                    new KeyValuePair<string, string>("@IP", SystemData.Ip)
                 }, CommandType.StoredProcedure).ConfigureAwait(false);
         }
         /// <summary>
@@ -94,7 +95,7 @@ namespace ELVIREN.RepairShopPortal.Application.Services
                 await repo.InsertRecords("dbo.InsertRSPScrapeAAAMember", model);
 
                 await logService.InsertRSPScrapErrorlog("Inserted RSP Scrape Data for Update",
-                    "InsertRSPScrapeDataForUpdate", "Common", "Success", "2450", model.BigId);
+                    "InsertRSPScrapeDataForUpdate", "Common", RspScrapStatus.Success, "2450", model.BigId);
             }
             catch (Exception ex)
             {
