@@ -295,8 +295,8 @@ internal class SqlRepository : IRepository
     public async Task<int> MergeStagingRows(string appName, string tableName, string bigId)
     {
         using SqlConnection connection = CreateConnection();
-        // The merge procedure runs with the longest command timeout, and its scalar result is returned
-        // as the count.
+        // The merge procedure runs with the longest command timeout, and its scalar result is
+        // returned as the count.
         return await connection.ExecuteScalarAsync<int>("master.dbo.MergeStagingToDbo", new { AppName = appName, TableName = tableName, BigId = bigId, IsLiveServer = true }, null, TimeoutConstants.SQL_COMMAND_TIMEOUT_MAX, CommandType.StoredProcedure).ConfigureAwait(continueOnCapturedContext: false);
     }
 
